@@ -301,7 +301,7 @@ public class NetworkShip : NetworkBehaviour
     {
         for (int i = 0; i < m_InputComponents.Count; i++)
         {
-            m_InputComponents[i] = false;
+            SetInput(i, false);
         }
     }
 

@@ -12,7 +12,7 @@ public struct SearchableMetadata
     public SearchableMetadata(string elementName, Dictionary<string, bool> elementMetadata)
     {
         ElementName = elementName.Trim().ToLower();
-        ElementMetadata = elementMetadata ?? new Dictionary<string, bool>();
+        ElementMetadata = elementMetadata?.ToDictionary(pair => pair.Key.Trim().ToLower(), pair => pair.Value) ?? new Dictionary<string, bool>();
     }
 
     public readonly bool NamePartiallyMatches(string name)

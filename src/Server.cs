@@ -5,6 +5,8 @@ using Unity.VisualScripting.Antlr3.Runtime.Misc;
 
 public class Server : NetworkBehaviour
 {
+    [SerializeField] private string m_PublicAddressUrl = "https://api.ipify.org";
+
     void Start()
     {
         foreach (string arg in Environment.GetCommandLineArgs())
@@ -18,7 +20,7 @@ public class Server : NetworkBehaviour
                 NetworkManager.Singleton.OnClientDisconnectCallback += OnClientDisconnected;
 
                 //Obtention de l'adresse IP
-                string Ip4Address = new System.Net.WebClient().DownloadString("https://api.ipify.org");
+                string Ip4Address = new System.Net.WebClient().DownloadString(m_PublicAddressUrl);
 
                 Debug.Log("Port : 7777");
                 Debug.Log($"IPv4 : {GetLocalIPAddress()}");

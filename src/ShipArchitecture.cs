@@ -71,7 +71,7 @@ public class ShipArchitecture : MonoBehaviour
         MEC.InitializeComponent(m_NetworkShip, m_ID);
 
         //Set his position and rotation
-        MEC.SetPosRot(position.x, position.y, position.z, rotation.y, rotation.z);
+        MEC.SetPosRot(position.x, position.y, position.z, rotation.eulerAngles.y, rotation.eulerAngles.z);
 
         //Init the ship with the new components
         m_NetworkShip.InitShip();

@@ -938,7 +938,7 @@ public class ShipCreator : MonoBehaviour
         textUI += "<b><u>Nom</u></b> : " + m_SelectedInfoShipComponent.Name + "\n";
         textUI += $"<b><u>Type de composant</u></b> : {m_SelectedInfoShipComponent.ComponentType}\n";
         textUI += $"<b><u>Masse</u></b> : {m_SelectedInfoShipComponent.Mass} kg\n";
-        textUI += $"<b><u>Friction</u></b> : {m_SelectedInfoShipComponent.Mass} N\n";
+        textUI += $"<b><u>Friction</u></b> : {m_SelectedInfoShipComponent.Friction} N\n";
         textUI += $"<b><u>Force</u></b> : {m_SelectedInfoShipComponent.Thrust} N\n";
 
         if (m_SelectedInfoShipComponent.Metadata.IsQuantum)

@@ -66,7 +66,7 @@ public class ShipCreatorDEBUG : MonoBehaviour
 
     public void SelectComponentInfo(ShipComponent shipComponent)
     {
-
+        ShipCreator.Instance.SelectComponentInfo(shipComponent);
     }
 
     public Dictionary<Guild, List<ShipComponent>> GenerateShipComponentDictionary(DatabaseComponents database)

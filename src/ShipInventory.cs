@@ -38,10 +38,10 @@ public class ShipInventory : MonoBehaviour
 
         switch (limitType)
         {
-            case InventoryLimitType.LIMITED:
+            case InventoryLimitType.Limited:
                 return m_Inventory.ContainsKey(id) ? m_Inventory[id] : 0;
 
-            case InventoryLimitType.UNLIMITED:
+            case InventoryLimitType.Unlimited:
             default:
                 return -1;
         }

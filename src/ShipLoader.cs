@@ -97,7 +97,7 @@ public class ShipLoader : MonoBehaviour
 
     public GameObject GetComponentPartWithID(int id)
     {
-        return shipGameObject.First(c => c.GetComponent<ShipComponentBase>().ComponentID == id);
+        return shipGameObject.FirstOrDefault(c => c.GetComponent<ShipComponentBase>().ComponentID == id);
     }
 
     public List<ShipComponentObjectSerializable> LoadShip(string shipName)

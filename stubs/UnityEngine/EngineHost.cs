@@ -85,7 +85,8 @@ namespace UnityEngine
         // ---- Scenes, templates, objects
 
         public static void RegisterScene(int buildIndex, string name, Action build) => s_Scenes[buildIndex] = (name, build);
-        public static void LoadScene(string name) => LoadScene(s_Scenes.Where(s => s.Value.Name == name).Select(s => s.Key).DefaultIfEmpty(-1).First());
+        public static void LoadScene(string name)
+            => LoadScene(s_Scenes.Where(s => s.Value.Name == name).Select(s => s.Key).DefaultIfEmpty(-1).First());
 
         // Objects built while build() runs wake afterwards, object by object in creation order, so
         // the builder can wire serialized fields first.

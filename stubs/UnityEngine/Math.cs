@@ -92,7 +92,8 @@ namespace UnityEngine
             return new Quaternion(axis.x, axis.y, axis.z, (float)Math.Cos(angle * Math.PI / 360));
         }
 
-        public static Quaternion Euler(float x, float y, float z) => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
+        public static Quaternion Euler(float x, float y, float z)
+            => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
         public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
@@ -194,7 +195,8 @@ namespace UnityEngine
         public Vector3 min;
         public Vector3 max;
 
-        public bool Intersects(Bounds o) => min.x <= o.max.x && max.x >= o.min.x && min.y <= o.max.y && max.y >= o.min.y && min.z <= o.max.z && max.z >= o.min.z;
+        public bool Intersects(Bounds o)
+            => min.x <= o.max.x && max.x >= o.min.x && min.y <= o.max.y && max.y >= o.min.y && min.z <= o.max.z && max.z >= o.min.z;
 
         public void Encapsulate(Vector3 p)
         {
@@ -247,6 +249,7 @@ namespace UnityEngine
         private static readonly System.Random s_Random = new System.Random();
 
         // The maximum is excluded, as in Unity's integer overload; min comes back when max <= min.
-        public static int Range(int minInclusive, int maxExclusive) => maxExclusive > minInclusive ? s_Random.Next(minInclusive, maxExclusive) : minInclusive;
+        public static int Range(int minInclusive, int maxExclusive)
+            => maxExclusive > minInclusive ? s_Random.Next(minInclusive, maxExclusive) : minInclusive;
     }
 }

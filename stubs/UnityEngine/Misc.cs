@@ -48,7 +48,8 @@ namespace UnityEngine
                 if (s_File != file)
                 {
                     s_File = file;
-                    s_Values = File.Exists(file) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(file)) : new Dictionary<string, string>();
+                    s_Values = File.Exists(file) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(file))
+                        : new Dictionary<string, string>();
                 }
                 return s_Values;
             }
@@ -77,7 +78,8 @@ namespace UnityEngine
         // Unity's serialized fields only (public or [SerializeField]), no properties.
         private sealed class FieldsOnly : DefaultContractResolver
         {
-            protected override List<MemberInfo> GetSerializableMembers(Type objectType) => EngineHost.SerializedFields(objectType).Cast<MemberInfo>().ToList();
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+                => EngineHost.SerializedFields(objectType).Cast<MemberInfo>().ToList();
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
             {

@@ -112,7 +112,8 @@ namespace UnityEngine
 
         internal static void Clear() => s_Touching.Clear();
 
-        private static List<Collider> LiveColliders() => EngineHost.GameObjects.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<Collider>()).Where(c => c.enabled).ToList();
+        private static List<Collider> LiveColliders()
+            => EngineHost.GameObjects.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<Collider>()).Where(c => c.enabled).ToList();
 
         // One fixed step: non-kinematic bodies move by their velocities, then colliders of
         // different bodies (one of them moving) that start to overlap get OnCollisionEnter.

@@ -62,7 +62,8 @@ namespace UnityEngine
             EngineHost.ActiveChanged(gameObject, was);
         }
 
-        private static Vector3 Divide(Vector3 a, Vector3 b) => new Vector3(b.x != 0 ? a.x / b.x : a.x, b.y != 0 ? a.y / b.y : a.y, b.z != 0 ? a.z / b.z : a.z);
+        private static Vector3 Divide(Vector3 a, Vector3 b)
+            => new Vector3(b.x != 0 ? a.x / b.x : a.x, b.y != 0 ? a.y / b.y : a.y, b.z != 0 ? a.z / b.z : a.z);
 
         public Vector3 TransformPoint(Vector3 p)
         {

@@ -112,7 +112,8 @@ namespace Player
             return guild;
         }
 
-        // A part prefab: its data asset, a collider and a renderer (so the mouse ray can hover it), its sound.
+        // A part prefab: its data asset, a collider and a renderer (so the mouse ray can hover it), its
+        // tooltip, its sound.
         static GameObject Part<T>(int id, string name, string description, ShipComponentType type,
             float mass, float friction, float thrust, bool quantum, bool normA) where T : ShipComponentBase
         {
@@ -133,6 +134,7 @@ namespace Player
             GameObject part = EngineHost.CreatePrefab(typeof(T).Name.Replace("Component", "") + id);
             part.AddComponent<BoxCollider>();
             part.AddComponent<MeshRenderer>();
+            Set(part.AddComponent<Tooltipable>(), "info", name);
             T component = part.AddComponent<T>();
             Set(component, "m_ShipComponentData", data);
             Set(component, "m_DefaultComponentSound", Placeholder<AudioClip>(name));

@@ -98,6 +98,9 @@ namespace Player
             Camera camera = main.AddComponent<Camera>();
             Set(rotation, "main", camera);
             Set(rotation, "minimumMagnitudeToFOV", 13f);
+            // The camera sits behind the rig (Awake puts it at z -15), so the zoom bounds are negative.
+            Set(rotation, "cameraMinimumPoint", -30f);
+            Set(rotation, "cameraMaximumPoint", -5f);
             return camera;
         }
 

@@ -69,6 +69,7 @@ public class ShipArchitecture : MonoBehaviour
 
         //Set the network handler and ID
         MEC.InitializeComponent(m_NetworkShip, m_ID);
+        m_ID++;
 
         //Set his position and rotation
         MEC.SetPosRot(position.x, position.y, position.z, rotation.eulerAngles.y, rotation.eulerAngles.z);

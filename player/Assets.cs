@@ -16,7 +16,7 @@ namespace Player
     {
         public static DatabaseComponents Database;
         public static GameObject ShipPrefab, GuildPrefab, ContainerPrefab, ItemPrefab, LoadButtonPrefab, DebugGuildPrefab, DebugRowPrefab;
-        public static Sprite TabIdle, TabHover, TabActive, Blank;
+        public static Sprite TabIdle, TabHover, TabActive;
 
         // Builds the assets unless they are alive already (a destroyed template compares equal to null).
         public static void Ensure()
@@ -58,11 +58,6 @@ namespace Player
             return label;
         }
 
-        public static Sprite MakeSprite(string name)
-        {
-            return Placeholder<Sprite>(name);
-        }
-
         static T Placeholder<T>(string name) where T : UnityEngine.Object
         {
             var asset = (T)Activator.CreateInstance(typeof(T), true);
@@ -72,10 +67,9 @@ namespace Player
 
         static void Build()
         {
-            Blank = MakeSprite("Blank");
-            TabIdle = MakeSprite("TabIdle");
-            TabHover = MakeSprite("TabHover");
-            TabActive = MakeSprite("TabActive");
+            TabIdle = Placeholder<Sprite>("TabIdle");
+            TabHover = Placeholder<Sprite>("TabHover");
+            TabActive = Placeholder<Sprite>("TabActive");
 
             // Six parts in three guilds; ID 6 is the one every new ship's inventory holds (15 of them).
             GameObject hull = Part<BodyComponent>(1, "Coque légère", "Une coque simple et robuste.",
@@ -129,7 +123,7 @@ namespace Player
             data.Friction2AngularFrictionCoef = 0.5f;
             data.Thrust2AngularThrustCoef = 0.1f;
             data.Metadata = new ShipComponentMetadata { IsQuantum = quantum, NormA = normA, NormB = !normA };
-            data.previewSprite = MakeSprite(name);
+            data.previewSprite = Placeholder<Sprite>(name);
 
             GameObject part = EngineHost.CreatePrefab(typeof(T).Name.Replace("Component", "") + id);
             part.AddComponent<BoxCollider>();

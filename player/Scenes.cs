@@ -41,7 +41,8 @@ namespace Player
         public static void SampleScene()
         {
             Ensure();
-            Directory.CreateDirectory(Application.persistentDataPath + "/Saves/");
+            // ShipLoader lists the saves folder at Start.
+            Directory.CreateDirectory(ShipSerializer.SavePath);
             new GameObject("InputManager").AddComponent<InputManager>();
 
             Camera camera = CameraRig();

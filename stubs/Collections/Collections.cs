@@ -76,14 +76,9 @@ namespace Unity.Collections
             m_Items = new List<T>();
         }
 
-        public bool IsCreated => m_Items != null;
         public int Length => Items.Count;
 
-        public T this[int index]
-        {
-            get => Items[index];
-            set => Items[index] = value;
-        }
+        public T this[int index] => Items[index];
 
         public void Add(ref T value)
         {

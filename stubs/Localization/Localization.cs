@@ -3,32 +3,17 @@
 // column a locale, the first being the default locale), quoted fields allowed.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
 
 namespace UnityEngine.Localization
 {
-    public struct LocaleIdentifier
-    {
-        public LocaleIdentifier(string code) => Code = code;
-        public string Code { get; }
-        public override string ToString() => Code;
-    }
-
+    // A locale column of the string tables, known by its code ("fr", "en").
     public class Locale
     {
-        public Locale(string code)
-        {
-            Identifier = new LocaleIdentifier(code);
-            LocaleName = CultureInfo.GetCultures(CultureTypes.AllCultures).FirstOrDefault(c => c.Name == code)?.EnglishName
-                + " (" + code + ")";
-        }
-
-        public LocaleIdentifier Identifier { get; }
-        public string LocaleName { get; }
-        public override string ToString() => LocaleName;
+        internal Locale(string code) => Code = code;
+        internal string Code { get; }
     }
 }
 
@@ -62,7 +47,7 @@ namespace UnityEngine.Localization.Settings
         public string GetLocalizedString(string table, string key)
         {
             List<string[]> records = Load(table);
-            int column = Array.IndexOf(Header(table), LocalizationSettings.SelectedLocale?.Identifier.Code);
+            int column = Array.IndexOf(Header(table), LocalizationSettings.SelectedLocale?.Code);
             string[] row = records.Skip(1).FirstOrDefault(r => r[0] == key);
             if (column > 0 && row != null && column < row.Length && row[column].Length > 0)
             {

@@ -10,18 +10,15 @@ namespace Unity.Netcode
 {
     public abstract class NetworkBehaviour : MonoBehaviour
     {
-        private bool m_IsSpawned;
-        private ulong m_OwnerClientId;
-        private ulong m_NetworkObjectId;
-
-        public bool IsSpawned => m_IsSpawned;
+        public bool IsSpawned { get; private set; }
         public bool IsServer => NetworkManager.Singleton != null && NetworkManager.Singleton.IsServer;
         public bool IsClient => NetworkManager.Singleton != null && NetworkManager.Singleton.IsClient;
         public bool IsHost => NetworkManager.Singleton != null && NetworkManager.Singleton.IsHost;
-        public bool IsOwner => Spawned() is NetworkBehaviour spawned && NetworkManager.Singleton != null
-            && spawned.m_OwnerClientId == NetworkManager.Singleton.LocalClientId;
-        public ulong OwnerClientId => Spawned()?.m_OwnerClientId ?? 0;
-        public ulong NetworkObjectId => Spawned()?.m_NetworkObjectId ?? 0;
+        public bool IsOwner => IsSpawned && NetworkManager.Singleton != null
+            && OwnerClientId == NetworkManager.Singleton.LocalClientId;
+        // Kept through OnNetworkDespawn, as Netcode's are.
+        public ulong OwnerClientId { get; private set; }
+        public ulong NetworkObjectId { get; private set; }
 
         public virtual void OnNetworkSpawn()
         {
@@ -34,7 +31,7 @@ namespace Unity.Netcode
         // As in Netcode, a spawned object being destroyed is despawned first.
         public virtual void OnDestroy()
         {
-            if (m_IsSpawned)
+            if (IsSpawned)
             {
                 Despawn();
             }
@@ -42,32 +39,15 @@ namespace Unity.Netcode
 
         internal void SetSpawned(ulong owner, ulong objectId)
         {
-            m_IsSpawned = true;
-            m_OwnerClientId = owner;
-            m_NetworkObjectId = objectId;
+            IsSpawned = true;
+            OwnerClientId = owner;
+            NetworkObjectId = objectId;
         }
 
         internal void Despawn()
         {
-            m_IsSpawned = false;
+            IsSpawned = false;
             OnNetworkDespawn();
-        }
-
-        // The first spawned behaviour on this object or up its parents: the network object it belongs
-        // to, as Netcode finds a behaviour's NetworkObject in its parents.
-        private NetworkBehaviour Spawned()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                foreach (NetworkBehaviour behaviour in t.GetComponents<NetworkBehaviour>())
-                {
-                    if (behaviour.m_IsSpawned)
-                    {
-                        return behaviour;
-                    }
-                }
-            }
-            return null;
         }
     }
 
@@ -136,8 +116,6 @@ namespace Unity.Netcode
 
     public interface IReaderWriter
     {
-        bool IsReader { get; }
-        bool IsWriter { get; }
         void SerializeValue(ref int value);
         void SerializeValue(ref float value);
     }
@@ -151,8 +129,6 @@ namespace Unity.Netcode
             m_Implementation = implementation;
         }
 
-        public bool IsReader => m_Implementation.IsReader;
-        public bool IsWriter => m_Implementation.IsWriter;
         public void SerializeValue(ref int value) => m_Implementation.SerializeValue(ref value);
         public void SerializeValue(ref float value) => m_Implementation.SerializeValue(ref value);
     }
@@ -168,8 +144,6 @@ namespace Unity.Netcode
             m_Writer = new BinaryWriter(m_Stream);
         }
 
-        public bool IsReader => false;
-        public bool IsWriter => true;
         public void SerializeValue(ref int value) => m_Writer.Write(value);
         public void SerializeValue(ref float value) => m_Writer.Write(value);
 
@@ -189,8 +163,6 @@ namespace Unity.Netcode
             m_Reader = new BinaryReader(new MemoryStream(buffer));
         }
 
-        public bool IsReader => true;
-        public bool IsWriter => false;
         public void SerializeValue(ref int value) => value = m_Reader.ReadInt32();
         public void SerializeValue(ref float value) => value = m_Reader.ReadSingle();
     }

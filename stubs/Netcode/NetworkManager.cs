@@ -34,7 +34,6 @@ namespace Unity.Netcode
             public bool Approved;
             public bool CreatePlayerObject;
             public Vector3? Position;
-            public Quaternion? Rotation;
             public string Reason;
         }
 
@@ -52,7 +51,6 @@ namespace Unity.Netcode
         public bool IsServer { get; private set; }
         public bool IsClient { get; private set; }
         public bool IsHost => IsServer && IsClient;
-        public bool IsListening => IsServer || IsClient;
         public ulong LocalClientId { get; private set; }
         public string DisconnectReason { get; private set; } = "";
 
@@ -85,7 +83,7 @@ namespace Unity.Netcode
             return Begin(false, true, 1);
         }
 
-        public void Shutdown(bool discardMessageQueue = false)
+        public void Shutdown()
         {
             foreach (NetworkBehaviour behaviour in m_Spawned.ToArray())
             {
@@ -110,7 +108,7 @@ namespace Unity.Netcode
 
         private bool Begin(bool server, bool client, ulong localId)
         {
-            if (IsListening)
+            if (IsServer || IsClient)
             {
                 Debug.LogWarning("[Netcode] Cannot start: the NetworkManager is already running.");
                 return false;
@@ -130,13 +128,10 @@ namespace Unity.Netcode
             }
 
             var request = new ConnectionApprovalRequest { Payload = NetworkConfig.ConnectionData, ClientNetworkId = localId };
-            var response = new ConnectionApprovalResponse { Approved = true, CreatePlayerObject = true };
-            if (ConnectionApprovalCallback != null)
-            {
-                response.CreatePlayerObject = false;
-                response.Approved = false;
-                ConnectionApprovalCallback(request, response);
-            }
+            // Without an approval callback every connection is approved with a player object.
+            bool open = ConnectionApprovalCallback == null;
+            var response = new ConnectionApprovalResponse { Approved = open, CreatePlayerObject = open };
+            ConnectionApprovalCallback?.Invoke(request, response);
             if (!response.Approved)
             {
                 Shutdown();
@@ -150,8 +145,8 @@ namespace Unity.Netcode
             }
             if (response.CreatePlayerObject && NetworkConfig.PlayerPrefab != null)
             {
-                GameObject player = Instantiate(NetworkConfig.PlayerPrefab,
-                    response.Position ?? Vector3.zero, response.Rotation ?? Quaternion.identity);
+                GameObject player = Instantiate(NetworkConfig.PlayerPrefab, response.Position ?? Vector3.zero,
+                    Quaternion.identity);
                 m_PlayerObjects.Add(player);
                 Spawn(player.GetComponentsInChildren<NetworkBehaviour>(true), localId);
             }

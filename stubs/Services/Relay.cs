@@ -37,7 +37,7 @@ namespace Unity.Services.Relay
 
         public static RelayService Instance { get; } = new RelayService();
 
-        public static string JoinCodesFile => Path.Combine(Path.GetTempPath(), "relay-stand-in-join-codes.txt");
+        private static string JoinCodesFile => Path.Combine(Path.GetTempPath(), "relay-stand-in-join-codes.txt");
 
         public Task<Allocation> CreateAllocationAsync(int maxConnections, string region = null)
         {

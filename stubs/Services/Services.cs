@@ -7,17 +7,11 @@ namespace Unity.Services.Core
 {
     public class InitializationOptions
     {
-        internal string EnvironmentName = "production";
     }
 
     public static class UnityServices
     {
-        public static Task InitializeAsync()
-        {
-            return InitializeAsync(new InitializationOptions());
-        }
-
-        public static Task InitializeAsync(InitializationOptions options)
+        public static Task InitializeAsync(InitializationOptions options = null)
         {
             return Task.CompletedTask;
         }
@@ -28,9 +22,9 @@ namespace Unity.Services.Core.Environments
 {
     public static class EnvironmentsOptionsExtensions
     {
+        // One set of stand-in services serves every environment: nothing to keep.
         public static InitializationOptions SetEnvironmentName(this InitializationOptions options, string environmentName)
         {
-            options.EnvironmentName = environmentName;
             return options;
         }
     }

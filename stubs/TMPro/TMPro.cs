@@ -9,11 +9,12 @@ namespace TMPro
 {
     public class TMP_Text : MonoBehaviour
     {
+        // TextMeshPro's default font size.
+        private const float FontSize = 36f;
+
         [SerializeField] protected string m_text = "";
-        [SerializeField] protected float m_fontSize = 36f;
 
         public virtual string text { get => m_text; set => m_text = value; }
-        public float fontSize { get => m_fontSize; set => m_fontSize = value; }
 
         // Half the font size for each visible character (rich-text tags do not count).
         public float preferredWidth
@@ -21,7 +22,7 @@ namespace TMPro
             get
             {
                 string visible = Regex.Replace(m_text ?? "", "<[^>]*>", "");
-                return visible.Length * m_fontSize * 0.5f;
+                return visible.Length * FontSize * 0.5f;
             }
         }
     }

@@ -2,6 +2,7 @@
 // deliver pointer, selection, typing and sliding to a named UI object, as a user would.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -11,15 +12,15 @@ namespace UnityEngine
     public static partial class EngineHost
     {
         public static bool PointerEnter(string name) =>
-            Send<IPointerEnterHandler>(name, EventTriggerType.PointerEnter, (h, e) => h.OnPointerEnter((PointerEventData)e));
+            Send<IPointerEnterHandler>(name, true, (h, e) => h.OnPointerEnter((PointerEventData)e));
         public static bool PointerExit(string name) =>
-            Send<IPointerExitHandler>(name, EventTriggerType.PointerExit, (h, e) => h.OnPointerExit((PointerEventData)e));
+            Send<IPointerExitHandler>(name, true, (h, e) => h.OnPointerExit((PointerEventData)e));
         public static bool Click(string name) =>
-            Send<IPointerClickHandler>(name, EventTriggerType.PointerClick, (h, e) => h.OnPointerClick((PointerEventData)e));
+            Send<IPointerClickHandler>(name, true, (h, e) => h.OnPointerClick((PointerEventData)e));
         public static bool Select(string name) =>
-            Send<ISelectHandler>(name, EventTriggerType.Select, (h, e) => h.OnSelect(e));
+            Send<ISelectHandler>(name, false, (h, e) => h.OnSelect(e));
         public static bool Deselect(string name) =>
-            Send<IDeselectHandler>(name, EventTriggerType.Deselect, (h, e) => h.OnDeselect(e));
+            Send<IDeselectHandler>(name, false, (h, e) => h.OnDeselect(e));
 
         // Types the whole text into the field (onValueChanged if it changed), then submits it.
         public static bool Type(string name, string text)
@@ -47,28 +48,20 @@ namespace UnityEngine
 
         // Pointer events go from the object up to the first ancestor with a handler; selection
         // events go to the object itself, as EventSystem.SetSelectedGameObject sends them. Every
-        // handler there is called; an EventTrigger counts only with an entry for that event.
-        private static bool Send<T>(string name, EventTriggerType id, Action<T, BaseEventData> call) where T : class
+        // enabled handler there is called (an EventTrigger counts even without an entry for the
+        // event, as in Unity).
+        private static bool Send<T>(string name, bool pointer, Action<T, BaseEventData> call) where T : class
         {
             GameObject target = Find(name);
             if (target == null)
             {
                 return false;
             }
-            bool pointer = id != EventTriggerType.Select && id != EventTriggerType.Deselect;
             BaseEventData data = pointer ? new PointerEventData() : new BaseEventData();
             data.selectedObject = target;
             for (Transform t = target.transform; t != null; t = pointer ? t.parent : null)
             {
-                var handlers = new List<T>();
-                foreach (MonoBehaviour component in t.GetComponents<MonoBehaviour>())
-                {
-                    if (component is T handler && component.enabled
-                        && !(component is EventTrigger trigger && !trigger.Handles(id)))
-                    {
-                        handlers.Add(handler);
-                    }
-                }
+                List<T> handlers = t.GetComponents<T>().Where(h => h is Behaviour b && b.enabled).ToList();
                 handlers.ForEach(h => call(h, data));
                 if (handlers.Count > 0)
                 {

@@ -73,11 +73,6 @@ namespace UnityEngine.EventSystems
 
         public List<Entry> triggers { get => m_Delegates; set => m_Delegates = value; }
 
-        internal bool Handles(EventTriggerType id)
-        {
-            return m_Delegates.Exists(e => e.eventID == id);
-        }
-
         private void Execute(EventTriggerType id, BaseEventData eventData)
         {
             foreach (Entry entry in m_Delegates.ToArray())

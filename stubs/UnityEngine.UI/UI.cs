@@ -1,6 +1,5 @@
 // Stand-in for Unity's uGUI package (UnityEngine.UI): the components the scripts use, keeping their
 // state; no layout engine and no rendering.
-using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -8,9 +7,6 @@ namespace UnityEngine.UI
 {
     public class Selectable : MonoBehaviour
     {
-        [SerializeField] private bool m_Interactable = true;
-
-        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -19,12 +15,10 @@ namespace UnityEngine.UI
 
         public UnityEvent onClick { get => m_OnClick; set => m_OnClick = value; }
 
+        // The host delivers clicks to enabled components of active objects only.
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (interactable && isActiveAndEnabled)
-            {
-                m_OnClick.Invoke();
-            }
+            m_OnClick.Invoke();
         }
     }
 
@@ -52,7 +46,7 @@ namespace UnityEngine.UI
         public float minValue { get => m_MinValue; set => SetBounds(value, m_MaxValue, m_WholeNumbers); }
         public float maxValue { get => m_MaxValue; set => SetBounds(m_MinValue, value, m_WholeNumbers); }
         public bool wholeNumbers { get => m_WholeNumbers; set => SetBounds(m_MinValue, m_MaxValue, value); }
-        public float value { get => m_WholeNumbers ? (float)Math.Round(m_Value) : m_Value; set => Set(value, true); }
+        public float value { get => m_Value; set => Set(value, true); }
 
         public void SetValueWithoutNotify(float input)
         {
@@ -69,10 +63,10 @@ namespace UnityEngine.UI
 
         private void Set(float input, bool notify)
         {
-            float clamped = Math.Max(m_MinValue, Math.Min(m_MaxValue, input));
+            float clamped = Mathf.Clamp(input, m_MinValue, m_MaxValue);
             if (m_WholeNumbers)
             {
-                clamped = (float)Math.Round(clamped);
+                clamped = Mathf.Round(clamped);
             }
             if (clamped == m_Value)
             {

@@ -17,9 +17,7 @@ namespace UnityEngine
 {
     public static partial class EngineHost
     {
-        public static int ScreenWidth = 1920;
-        public static int ScreenHeight = 1080;
-
+        internal const int ScreenWidth = 1920, ScreenHeight = 1080;
         internal const float FrameTime = 1f / 60f;
         internal static string s_Version = "1.0", s_CompanyName = "DefaultCompany", s_ProductName = "DefaultProduct";
         internal static readonly string[] s_LayerNames = new[] { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" }
@@ -27,12 +25,10 @@ namespace UnityEngine
         internal static float s_Time;
         internal static int s_FrameCount;
         internal static bool s_InFixedStep;
-        internal static int s_SceneIndex = -1;
         internal static string s_SceneName = "";
-        internal static List<string> s_GuiDrawing = new List<string>();
+        internal static readonly List<string> s_GuiLines = new List<string>();
         internal static readonly List<string> s_GuiPresses = new List<string>();
         internal static List<Vector3> s_GLVertices = new List<Vector3>();
-        internal static List<Color> s_GLColors = new List<Color>();
 
         private static readonly List<GameObject> s_All = new List<GameObject>();
         private static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
@@ -49,21 +45,18 @@ namespace UnityEngine
         };
 
         private static string s_PersistentDataPath;
-        private static List<string> s_GuiLines = new List<string>();
         private static GameObject s_Holder;
         private static GameObject s_MouseOver;
         private static bool s_Building;
         private static bool s_InEndOfFrame;
         private static double s_FixedAccumulator;
-        private static AsyncOperation s_PendingLoad;
-        private static int s_PendingIndex;
+        private static int? s_PendingLoad;
 
         public static event Action OnUpdate;
 
         public static List<string> LogLines { get; } = new List<string>();
         public static IReadOnlyList<string> GuiLines => s_GuiLines;
         public static IReadOnlyList<Vector3> GLVertices => s_GLVertices;
-        public static IReadOnlyList<Color> GLColors => s_GLColors;
         public static string Clipboard { get; set; } = "";
 
         public static string PersistentDataPath
@@ -99,7 +92,6 @@ namespace UnityEngine
                 return;
             }
             Roots().FindAll(root => !root.m_KeepOnLoad).ForEach(DestroyNow);
-            s_SceneIndex = buildIndex;
             s_SceneName = scene.Name;
             s_Building = true;
             Try(scene.Build);
@@ -109,8 +101,8 @@ namespace UnityEngine
 
         internal static AsyncOperation RequestLoad(int buildIndex)
         {
-            s_PendingIndex = buildIndex;
-            return s_PendingLoad = new AsyncOperation();
+            s_PendingLoad = buildIndex;
+            return new AsyncOperation();
         }
 
         public static GameObject CreatePrefab(string name)
@@ -145,12 +137,10 @@ namespace UnityEngine
         {
             Enter();
             s_FrameCount++;
-            if (s_PendingLoad != null)
+            if (s_PendingLoad is int index)
             {
-                AsyncOperation operation = s_PendingLoad;
                 s_PendingLoad = null;
-                LoadScene(s_PendingIndex);
-                operation.isDone = true;
+                LoadScene(index);
             }
             Input.BeginFrame();
             for (int n = s_Posted.Count; n > 0 && s_Posted.TryDequeue(out Action posted); n--)
@@ -172,9 +162,8 @@ namespace UnityEngine
             RunCoroutines(false);
             Array.ForEach(OnUpdate?.GetInvocationList() ?? new Delegate[0], handler => Try((Action)handler));
             Phase("LateUpdate");
-            s_GuiDrawing = new List<string>();
+            s_GuiLines.Clear();
             Phase("OnGUI");
-            s_GuiLines = s_GuiDrawing;
             Phase("OnRenderObject");
             while (s_PendingDestroy.Count > 0)
             {
@@ -200,13 +189,10 @@ namespace UnityEngine
             }
             s_Holder = s_MouseOver = null;
             s_PendingLoad = null;
-            s_SceneIndex = -1;
             s_SceneName = "";
             s_GuiPresses.Clear();
-            s_GuiDrawing = new List<string>();
-            s_GuiLines = new List<string>();
+            s_GuiLines.Clear();
             s_GLVertices = new List<Vector3>();
-            s_GLColors = new List<Color>();
             Input.Clear();
             Physics.Clear();
             PlayerPrefs.Unload();
@@ -455,7 +441,6 @@ namespace UnityEngine
         {
             if (c is MonoBehaviour mb)
             {
-                s_Coroutines.ForEach(co => co.m_Done |= ReferenceEquals(co.m_Owner, mb));
                 Disable(mb);
                 if (mb.m_Awoken)
                 {
@@ -489,8 +474,7 @@ namespace UnityEngine
                 if (co.m_Routine.MoveNext())
                 {
                     co.m_Wait = co.m_Routine.Current;
-                    co.m_WaitFrame = s_FrameCount;
-                    co.m_WaitInEndOfFrame = s_InEndOfFrame;
+                    co.m_ResumeFrame = s_FrameCount + (co.m_Wait is WaitForEndOfFrame && !s_InEndOfFrame ? 0 : 1);
                     return;
                 }
             }
@@ -502,18 +486,18 @@ namespace UnityEngine
         }
 
         // A coroutine resumes at the earliest in the frame after its yield, except that
-        // WaitForEndOfFrame resumes at the end of the frame it was yielded in.
+        // WaitForEndOfFrame resumes at the end of the frame it was yielded in (before that end).
+        // A destroyed owner stops its coroutines here (a deactivated one at once, in SleepTree).
         private static void RunCoroutines(bool endOfFrame)
         {
             s_InEndOfFrame = endOfFrame;
             foreach (Coroutine co in s_Coroutines.ToArray())
             {
                 co.m_Done |= !co.m_Owner || !co.m_Owner.m_GameObject.activeInHierarchy;
-                if (!co.m_Done && endOfFrame == co.m_Wait is WaitForEndOfFrame)
+                if (!co.m_Done && endOfFrame == co.m_Wait is WaitForEndOfFrame && co.m_ResumeFrame <= s_FrameCount)
                 {
                     bool ready = false;
-                    Try(() => ready = endOfFrame ? co.m_WaitFrame < s_FrameCount || !co.m_WaitInEndOfFrame
-                        : co.m_WaitFrame < s_FrameCount && (!(co.m_Wait is WaitUntil until) || until.m_Predicate()));
+                    Try(() => ready = !(co.m_Wait is WaitUntil until) || until.m_Predicate());
                     if (ready)
                     {
                         Step(co);
@@ -526,7 +510,9 @@ namespace UnityEngine
 
         // ---- Instantiate: the whole hierarchy, with serialized fields copied and remapped
 
-        internal static T Clone<T>(T original, Transform parent, Vector3? position, Quaternion? rotation, bool worldPositionStays) where T : Object
+        // Without a parent the copy keeps the original's world place unless given one; under a
+        // parent it keeps the local one.
+        internal static T Clone<T>(T original, Transform parent, Vector3? position, Quaternion? rotation) where T : Object
         {
             if (Object.IsNull(original))
             {
@@ -560,7 +546,7 @@ namespace UnityEngine
                 root.m_Parent = parent;
                 parent.m_Children.Add(root);
             }
-            if (position.HasValue || worldPositionStays)
+            if (position.HasValue || parent == null)
             {
                 root.position = position ?? source.transform.position;
                 root.rotation = rotation ?? source.transform.rotation;

@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine's input, time and screen (UnityEngine core): Input fed by the host
+// Stand-in for the Unity engine's input, time and cursor (UnityEngine core): Input fed by the host
 // (EngineHost.KeyDown/KeyUp/MouseMove/MouseButton/Scroll), with per-frame edges; KeyCode with
-// Unity's numeric values; Time, Screen and Cursor.
+// Unity's numeric values; Time and Cursor.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -103,13 +103,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float deltaTime => EngineHost.s_InFixedStep ? fixedDeltaTime : EngineHost.FrameTime;
         public static float time => EngineHost.s_Time;
-        public static int frameCount => EngineHost.s_FrameCount;
-    }
-
-    public static class Screen
-    {
-        public static int width => EngineHost.ScreenWidth;
-        public static int height => EngineHost.ScreenHeight;
     }
 
     public enum CursorMode

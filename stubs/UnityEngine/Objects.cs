@@ -36,14 +36,10 @@ namespace UnityEngine
         public static void Destroy(Object obj) => EngineHost.DestroyLater(obj);
         public static void DontDestroyOnLoad(Object target) => EngineHost.KeepOnLoad(target);
 
-        public static T Instantiate<T>(T original) where T : Object => EngineHost.Clone(original, null, null, null, true);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => EngineHost.Clone(original, parent, null, null, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-            => EngineHost.Clone(original, parent, null, null, worldPositionStays);
+        public static T Instantiate<T>(T original) where T : Object => EngineHost.Clone(original, null, null, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => EngineHost.Clone(original, parent, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => EngineHost.Clone(original, null, position, rotation, true);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => EngineHost.Clone(original, parent, position, rotation, true);
+            => EngineHost.Clone(original, null, position, rotation);
     }
 
     public sealed class GameObject : Object
@@ -51,14 +47,6 @@ namespace UnityEngine
         internal readonly List<Component> m_Components = new List<Component>();
         internal bool m_ActiveSelf = true;
         internal bool m_KeepOnLoad;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
-
-        public GameObject(string name) : this(name, true)
-        {
-        }
 
         public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) < 0)
         {
@@ -176,13 +164,16 @@ namespace UnityEngine
             set
             {
                 m_Enabled = value;
-                if (this is MonoBehaviour mb && value)
+                if (this is MonoBehaviour mb)
                 {
-                    EngineHost.Enable(mb);
-                }
-                else if (this is MonoBehaviour disabled)
-                {
-                    EngineHost.Disable(disabled);
+                    if (value)
+                    {
+                        EngineHost.Enable(mb);
+                    }
+                    else
+                    {
+                        EngineHost.Disable(mb);
+                    }
                 }
             }
         }
@@ -221,8 +212,7 @@ namespace UnityEngine
         internal MonoBehaviour m_Owner;
         internal IEnumerator m_Routine;
         internal object m_Wait;
-        internal int m_WaitFrame;
-        internal bool m_WaitInEndOfFrame;
+        internal int m_ResumeFrame;
         internal bool m_Done;
     }
 
@@ -242,7 +232,6 @@ namespace UnityEngine
 
     public sealed class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get; internal set; }
     }
 
     public sealed class SerializeField : Attribute

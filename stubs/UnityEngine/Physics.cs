@@ -134,12 +134,13 @@ namespace UnityEngine
             }
             List<Collider> colliders = LiveColliders();
             List<Bounds> bounds = colliders.ConvertAll(c => c.bounds);
+            List<Rigidbody> bodies = colliders.ConvertAll(c => c.attachedRigidbody);
             var touching = new HashSet<long>();
             for (int i = 0; i < colliders.Count; i++)
             {
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
-                    Rigidbody a = colliders[i].attachedRigidbody, b = colliders[j].attachedRigidbody;
+                    Rigidbody a = bodies[i], b = bodies[j];
                     bool moving = a != null && !a.isKinematic || b != null && !b.isKinematic;
                     int first = colliders[i].GetInstanceID(), second = colliders[j].GetInstanceID();
                     long key = ((long)Math.Min(first, second) << 32) | (uint)Math.Max(first, second);
@@ -182,8 +183,9 @@ namespace UnityEngine
         // From the near plane through the screen point, with the vertical fieldOfView.
         public Ray ScreenPointToRay(Vector3 position)
         {
-            float tan = (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad), aspect = (float)Screen.width / Screen.height;
-            var local = new Vector3((position.x / Screen.width * 2f - 1f) * tan * aspect, (position.y / Screen.height * 2f - 1f) * tan, 1f);
+            float width = EngineHost.ScreenWidth, height = EngineHost.ScreenHeight, aspect = width / height;
+            float tan = (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            var local = new Vector3((position.x / width * 2f - 1f) * tan * aspect, (position.y / height * 2f - 1f) * tan, 1f);
             Vector3 direction = transform.rotation * local;
             return new Ray(transform.position + direction * nearClipPlane, direction);
         }

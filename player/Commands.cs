@@ -222,7 +222,11 @@ namespace Player
                 }
                 try
                 {
-                    method.Invoke(target, values);
+                    object result = method.Invoke(target, values);
+                    if (method.ReturnType != typeof(void))
+                    {
+                        output.WriteLine(typeName + "." + methodName + ": " + result);
+                    }
                 }
                 catch (TargetInvocationException e)
                 {

@@ -36,7 +36,6 @@ public class TabGroup : MonoBehaviour
     public void OnTabExit(TabElementButton button)
     {
         ResetTabs();
-        button.SetBackground(tabIdleSprite);
     }
 
     public void OnTabSelected(TabElementButton button)

@@ -76,6 +76,7 @@ public class FlightTests
         float first = sound.volume;
         Play.Run("frames 30");
         Assert.True(trail.activeSelf);
+        Assert.True(trail.GetComponent<ParticleSystem>().isPlaying);
         Assert.InRange(first, 0.11f, 0.2f);
         Assert.InRange(sound.volume, 0.5f, 0.6f);
         float held = sound.volume;

@@ -55,7 +55,7 @@ public class UiTests
         Assert.Same(Assets.TabHover, ships.sprite);
         Play.Run("exit ShipsTab");
         Assert.Same(Assets.TabIdle, ships.sprite);
-        Play.Run("ui HelpTab");
+        Play.Run("ui HelpTab", "exit HelpTab");
         Assert.Same(Assets.TabActive, help.sprite);
         Assert.Same(Assets.TabIdle, ships.sprite);
         Assert.Null(EngineHost.Find("ShipsPage"));

@@ -98,7 +98,8 @@ public class NetworkShip : NetworkBehaviour
         TeleportToSpawn();
 
         // DEBUG SET LIMIT INVENTORY : 
-        m_InventoryLimitType.Value = (int)m_InventoryLimitTypeDEBUG;
+        if (IsServer)
+            m_InventoryLimitType.Value = (int)m_InventoryLimitTypeDEBUG;
 
 
         m_Initialized = true;

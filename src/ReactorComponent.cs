@@ -39,11 +39,11 @@ public class ReactorComponent : ShipComponentBase
         SetShipVolume(InactiveReactorVolume);
         SetTrailState(false);
 
-        // The particle system is looked up even though the trail was just hidden, so SetTrailState
-        // can restart it on the next key press.
+        // The particle system is looked up among inactive objects too, since the trail was just
+        // hidden, so SetTrailState can restart it on the next key press.
         if (TrailObject)
         {
-            TrailParticle = TrailObject.GetComponentInChildren<ParticleSystem>();
+            TrailParticle = TrailObject.GetComponentInChildren<ParticleSystem>(true);
         }
     }
 
@@ -83,6 +83,11 @@ public class ReactorComponent : ShipComponentBase
 
     private void SetTrailState(bool active)
     {
+        if (!TrailObject)
+        {
+            return;
+        }
+
         if (active)
         {
             // The particle system is only replayed if it is not already running, so a held key

@@ -341,6 +341,7 @@ public class ShipCreator : MonoBehaviour
             m_HoverShipComponent.SetSelection(false);
             m_HoverShipComponent = null;
         }
+        hoverShipComponent = false;
 
         if (m_SelectedShipComponent != null)
         {
@@ -676,11 +677,11 @@ public class ShipCreator : MonoBehaviour
         float end = isOpening ? 1 : 0;
         float speed = 0.15f;
 
-        float timeRemaining = speed * (1 - start);
+        float timeRemaining = speed * (isOpening ? 1 - start : start);
         while (timeRemaining > 0)
         {
             timeRemaining -= Time.deltaTime;
-            keyBindingCanvasGroup.alpha = Mathf.Lerp(start, end, (speed - timeRemaining) / speed);
+            keyBindingCanvasGroup.alpha = Mathf.Lerp(end, 1 - end, timeRemaining / speed);
             yield return null;
         }
 

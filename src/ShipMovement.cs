@@ -199,13 +199,13 @@ public class ShipMovement : MonoBehaviour
         for (int i = 0; i < amountOfComponents; i++)
         {
             if (RelativePositions[i].y != 0 && RelativePositions[i].z != 0)
-                sum += thrust2AngularThrustCoefs[i] * thrusts[i] * (-yPositions[i] * Mathf.Cos(betaRotations[i]) * Mathf.Sin(alphaRotations[i]) - zPositions[i] * Mathf.Sin(betaRotations[i])
+                sum += (thrust2AngularThrustCoefs[i] * thrusts[i] * (-yPositions[i] * Mathf.Cos(betaRotations[i]) * Mathf.Sin(alphaRotations[i]) - zPositions[i] * Mathf.Sin(betaRotations[i]))
                     - Mathf.Sqrt(RelativePositions[i].y * RelativePositions[i].y + RelativePositions[i].z * RelativePositions[i].z) * friction2AngularFrictionCoefs[i] * frictions[i] * w_initial.x) / SystemMass * Vector3.right;
             if (RelativePositions[i].x != 0 && RelativePositions[i].z != 0)
-                sum += thrust2AngularThrustCoefs[i] * thrusts[i] * (xPositions[i] * Mathf.Cos(betaRotations[i]) * Mathf.Sin(alphaRotations[i]) - zPositions[i] * Mathf.Cos(alphaRotations[i]) * Mathf.Cos(betaRotations[i])
+                sum += (thrust2AngularThrustCoefs[i] * thrusts[i] * (xPositions[i] * Mathf.Cos(betaRotations[i]) * Mathf.Sin(alphaRotations[i]) - zPositions[i] * Mathf.Cos(alphaRotations[i]) * Mathf.Cos(betaRotations[i]))
                     - Mathf.Sqrt(RelativePositions[i].x * RelativePositions[i].x +      RelativePositions[i].z * RelativePositions[i].z) * friction2AngularFrictionCoefs[i] * frictions[i] * w_initial.y) / SystemMass * Vector3.up;
             if (RelativePositions[i].x != 0 && RelativePositions[i].y != 0)
-                sum += thrust2AngularThrustCoefs[i] * thrusts[i] * (xPositions[i] * Mathf.Sin(betaRotations[i])                                       - yPositions[i] * Mathf.Cos(betaRotations[i]) * Mathf.Cos(alphaRotations[i])
+                sum += (thrust2AngularThrustCoefs[i] * thrusts[i] * (xPositions[i] * Mathf.Sin(betaRotations[i])                                       - yPositions[i] * Mathf.Cos(betaRotations[i]) * Mathf.Cos(alphaRotations[i]))
                     - Mathf.Sqrt(RelativePositions[i].x * RelativePositions[i].x +      RelativePositions[i].y * RelativePositions[i].y) * friction2AngularFrictionCoefs[i] * frictions[i] * w_initial.z) / SystemMass * Vector3.forward;
         }
 
@@ -233,6 +233,8 @@ public class ShipMovement : MonoBehaviour
 
     private void OnDrawGizmos()
     {
+        if (m_Rigidbody == null) return;
+
         Gizmos.color = Color.red;
         Gizmos.DrawLine(transform.position, transform.position + m_Rigidbody.velocity);
         Gizmos.color = Color.green;

@@ -104,6 +104,11 @@ public class CreatorTests
         Play.Run("mouse 0 0", "frames 1");
         Assert.True(outline.enabled);
         Assert.Equal(ShipCreator.SelectedColor, outline.OutlineColor);
+        // Leaving creation mode while a part is hovered drops the hover: back in it, a click on nothing selects nothing.
+        Play.Run("ui ShopTab", "mouse 960 540", "frames 2", "press B", "frames 3", "mouse 0 0", "press B", "frames 2");
+        Play.Run("ui ShopTab", "ui Cell0", "click", "frames 1");
+        Assert.Equal("Coque légère", ShipCreator.Instance.SelectedInfoShipComponent.Name);
+        Assert.DoesNotContain("[Error]", Play.Log);
     }
 
     [Fact]

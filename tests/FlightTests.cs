@@ -63,6 +63,22 @@ public class FlightTests
     }
 
     [Fact]
+    public void OffCentreReactorTurnsAndFrictionStopsTheTurn()
+    {
+        // Job 14 rule: a reactor off the centre of mass turns the ship; once released, friction slows the turn.
+        Play.Host();
+        Play.AddPart(1);
+        ShipComponentBase reactor = Play.AddPart(2);
+        reactor.SetPosRot(10f, 0f, 10f, 0f, 0f);
+        reactor.SetAssignedKey(KeyCode.R);
+        Play.Run("press B", "frames 3", "hold R", "frames 20", "release R", "frames 2");
+        float turn = NetworkShip.Me.GetAngularVelocity().magnitude;
+        Play.Run("frames 60");
+        Assert.True(turn > 0.1f);
+        Assert.InRange(NetworkShip.Me.GetAngularVelocity().magnitude, 0f, 0.95f * turn);
+    }
+
+    [Fact]
     public void ReactorSoundTrailJellyFishAndImpact()
     {
         // Job 15: reactor volume and trail, jelly-fish rings faster in quantum, impact on the Wall.

@@ -113,14 +113,15 @@ namespace UnityEngine
             return component != null;
         }
 
-        // This object, always, and its children depth first; inactive children are skipped unless included.
+        // This object and its children depth first; inactive ones are skipped unless included.
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
             => Tree(includeInactive).SelectMany(go => go.GetComponents<T>()).ToArray();
 
         internal IEnumerable<GameObject> Tree(bool includeInactive)
         {
-            return transform.m_Children.Where(child => includeInactive || child.m_GameObject.activeInHierarchy)
-                .SelectMany(child => child.m_GameObject.Tree(includeInactive)).Prepend(this);
+            return includeInactive || activeInHierarchy
+                ? transform.m_Children.SelectMany(child => child.m_GameObject.Tree(includeInactive)).Prepend(this)
+                : Enumerable.Empty<GameObject>();
         }
 
         public T GetComponentInParent<T>(bool includeInactive = false)

@@ -41,8 +41,6 @@ namespace Player
         public static void SampleScene()
         {
             Ensure();
-            // ShipLoader lists the saves folder at Start.
-            Directory.CreateDirectory(ShipSerializer.SavePath);
             new GameObject("InputManager").AddComponent<InputManager>();
 
             Camera camera = CameraRig();

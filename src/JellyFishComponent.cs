@@ -31,6 +31,10 @@ public class JellyFishComponent : ShipComponentBase
     {
         base.WhileActive();
         
+        // Target is Speed, or Speed times SpeedMultiplicator in quantum mode, e.g. 90 and 2 give
+        // 180; Mathf.Lerp clamps SpeedTransition*deltaTime to 0..1, and the speed eases once per frame.
+        currentSpeed = Mathf.Lerp(currentSpeed, NetworkShipOwner.IsQuantumActivated ? Speed * SpeedMultiplicator : Speed, SpeedTransition * Time.deltaTime);
+
         for (int i = 0; i < rings.Count; i++)
         {
             var ring = rings[i];
@@ -38,10 +42,6 @@ public class JellyFishComponent : ShipComponentBase
             // +rotationVector and ring 1 turns -rotationVector.
             var rotationVector = (i % 2 == 0 ? 1 : -1) * this.rotationVector;
             
-            // Target is Speed, or Speed times SpeedMultiplicator in quantum mode, e.g. 90 and 2
-            // give 180; Mathf.Lerp clamps SpeedTransition*deltaTime to 0..1, and because this line
-            // is inside the loop the speed eases rings.Count times per frame.
-            currentSpeed = Mathf.Lerp(currentSpeed, NetworkShipOwner.IsQuantumActivated ? Speed * SpeedMultiplicator : Speed, SpeedTransition * Time.deltaTime);
             // Speed times deltaTime makes the turn per second rather than per frame, scaled along
             // each axis of the vector.
             ring.transform.localEulerAngles += currentSpeed * Time.deltaTime * rotationVector;

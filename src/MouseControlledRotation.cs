@@ -39,7 +39,7 @@ public class MouseControlledRotation : MonoBehaviour
         {
             xPos = target.InCreationMode ? offsetCameraPositionCreationX : offsetCameraPositionGameX;
 
-            Vector3 newOffsetPosition = targetTransform.InverseTransformDirection(offsetPosition);
+            Vector3 newOffsetPosition = targetTransform.TransformDirection(offsetPosition);
             transform.position = targetTransform.position + newOffsetPosition;
             transform.eulerAngles = targetTransform.eulerAngles + offsetRotation;
 

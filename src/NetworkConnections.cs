@@ -57,6 +57,11 @@ public class NetworkConnections : MonoBehaviour
         await AuthenticationService.Instance.SignInAnonymouslyAsync();
     }
 
+    private void OnDestroy()
+    {
+        AuthenticationService.Instance.SignedIn -= OnConnected;
+    }
+
     void Update()
     {
         bool isDisconnected = !m_NetworkManager.IsClient && !m_NetworkManager.IsServer;
@@ -148,7 +153,7 @@ public class NetworkConnections : MonoBehaviour
                 ClientVersion = Application.version 
             };
 
-            var connectionPayloadBytes = Encoding.ASCII.GetBytes(JsonUtility.ToJson(connectionPayload));
+            var connectionPayloadBytes = Encoding.UTF8.GetBytes(JsonUtility.ToJson(connectionPayload));
 
             NetworkManager.Singleton.ConnectionApprovalCallback = ApprovalCheck;
             NetworkManager.Singleton.NetworkConfig.ConnectionData = connectionPayloadBytes;
@@ -192,8 +197,8 @@ public class NetworkConnections : MonoBehaviour
                 ClientVersion = Application.version
             };
 
-            // Transform payload to bytes[] of ASCII data
-            var connectionPayloadBytes = Encoding.ASCII.GetBytes(JsonUtility.ToJson(connectionPayload));
+            // Transform payload to bytes[] of UTF-8 data
+            var connectionPayloadBytes = Encoding.UTF8.GetBytes(JsonUtility.ToJson(connectionPayload));
 
             // Give to the server
             NetworkManager.Singleton.NetworkConfig.ConnectionData = connectionPayloadBytes;
@@ -214,7 +219,7 @@ public class NetworkConnections : MonoBehaviour
     {
         // Get connection data
         var connectionPayload = JsonUtility.FromJson<ConnectionPayload>(
-            Encoding.ASCII.GetString(request.Payload)
+            Encoding.UTF8.GetString(request.Payload)
         );
 
         // Is approved ?
@@ -235,7 +240,7 @@ public class NetworkConnections : MonoBehaviour
         }
 
         // Username too long ?
-        if (connectionPayload.ClientUsername.Length >= 65)
+        if (Encoding.UTF8.GetByteCount(connectionPayload.ClientUsername) > FixedString64Bytes.UTF8MaxLengthInBytes)
         {
             isApproved = false;
             response.Reason = "username_too_long";

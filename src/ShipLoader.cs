@@ -57,6 +57,7 @@ public class ShipLoader : MonoBehaviour
             Destroy(child.gameObject);
         }
 
+        Directory.CreateDirectory(ShipSerializer.SavePath);
         var directoryElements = Directory.GetFiles(ShipSerializer.SavePath).ToList();
         //Il faut récupérer seulement les fichiers d'extensions correctes
         var jsonFilesElements = directoryElements.FindAll(s => s.EndsWith(ShipSerializer.Extension));

@@ -12,6 +12,11 @@ public class VisibleAxes : MonoBehaviour
         lineMaterial = new Material(Shader.Find("Sprites/Default"));
     }
 
+    void OnDestroy()
+    {
+        Destroy(lineMaterial);
+    }
+
     void OnRenderObject()
     {
         if (lineMaterial == null) return;

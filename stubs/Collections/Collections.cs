@@ -18,11 +18,13 @@ namespace Unity.Collections
     // Holds up to 61 bytes of UTF-8 (the rest of its 64 bytes is the length and terminator).
     public struct FixedString64Bytes : IEquatable<FixedString64Bytes>
     {
+        public const int UTF8MaxLengthInBytes = 61;
+
         private readonly string m_Value;
 
         public FixedString64Bytes(string source)
         {
-            m_Value = FixedText.Truncate(source, 61);
+            m_Value = FixedText.Truncate(source, UTF8MaxLengthInBytes);
         }
 
         public static implicit operator FixedString64Bytes(string s) => new FixedString64Bytes(s);

@@ -16,8 +16,8 @@ public class ColliderAuthor : MonoBehaviour
     {
         get
         {
-            int layer = LayerMask.GetMask("Solid Impact");
-            return ((layer & (1 << m_Author.gameObject.layer)) != 0);
+            int mask = LayerMask.GetMask("Solid Impact");
+            return ((mask & (1 << m_Author.gameObject.layer)) != 0);
         }
     }
 }

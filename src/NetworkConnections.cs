@@ -259,7 +259,7 @@ public class NetworkConnections : MonoBehaviour
 
     }
 
-    void OnClientDisconnectCallback(ulong obj)
+    void OnClientDisconnectCallback(ulong clientId)
     {
         if (!m_NetworkManager.IsServer)
         {
@@ -269,19 +269,19 @@ public class NetworkConnections : MonoBehaviour
 
         if (m_NetworkManager.IsServer)
         {
-            if (clientsUsername.ContainsKey(obj))
+            if (clientsUsername.ContainsKey(clientId))
             {
-                clientsUsername.Remove(obj);
+                clientsUsername.Remove(clientId);
             }
 
-            if (clientsShip.ContainsKey(obj))
+            if (clientsShip.ContainsKey(clientId))
             {
-                clientsShip.Remove(obj);
+                clientsShip.Remove(clientId);
             }
         }
     }
 
-    void OnClientConnectedCallback(ulong obj)
+    void OnClientConnectedCallback(ulong clientId)
     {
     }
 

@@ -65,18 +65,18 @@ public class ShipArchitecture : MonoBehaviour
     public ShipComponentBase AddShipComponent(GameObject part, Vector3 position, Quaternion rotation)
     {
         //Create the component
-        var MEC = Instantiate(part, componentsTransform).GetComponent<ShipComponentBase>();
+        var component = Instantiate(part, componentsTransform).GetComponent<ShipComponentBase>();
 
         //Set the network handler and ID
-        MEC.InitializeComponent(m_NetworkShip, m_ID);
+        component.InitializeComponent(m_NetworkShip, m_ID);
         m_ID++;
 
         //Set his position and rotation
-        MEC.SetPosRot(position.x, position.y, position.z, rotation.eulerAngles.y, rotation.eulerAngles.z);
+        component.SetPosRot(position.x, position.y, position.z, rotation.eulerAngles.y, rotation.eulerAngles.z);
 
         //Init the ship with the new components
         m_NetworkShip.InitShip();
 
-        return MEC;
+        return component;
     }
 }

@@ -293,15 +293,15 @@ public class ShipCreator : MonoBehaviour
     private void HandleComponentTransform()
     {
         bool shipComponentIsNotNull = m_SelectedShipComponent != null;
-        bool ShipComponentVersionIsNotNull = m_SelectedInfoShipComponent != null;
+        bool infoShipComponentIsNotNull = m_SelectedInfoShipComponent != null;
 
         // Default information panel in shop
         componentTransformSelectedPanel.SetActive(shipComponentIsNotNull);
         componentTransformNotSelectedPanel.SetActive(!shipComponentIsNotNull);
 
         // Selected information panel in shop
-        componentInformationsSelectedPanel.SetActive(ShipComponentVersionIsNotNull);
-        componentInformationsNotSelectedPanel.SetActive(!ShipComponentVersionIsNotNull);
+        componentInformationsSelectedPanel.SetActive(infoShipComponentIsNotNull);
+        componentInformationsNotSelectedPanel.SetActive(!infoShipComponentIsNotNull);
 
         sliderPanelValue.SetActive(shipComponentIsNotNull && m_SelectedCoordinate != ShipCoordinateType.none);
 
@@ -838,9 +838,9 @@ public class ShipCreator : MonoBehaviour
         foreach (KeyValuePair<Guild, List<ShipComponentBase>> pair in guildToListComponents)
         {
             Guild guild = pair.Key;
-            List<ShipComponentBase> compounds = pair.Value;
+            List<ShipComponentBase> components = pair.Value;
 
-            if (!(compounds == null || compounds.Count == 0))
+            if (!(components == null || components.Count == 0))
             {
                     //CREATE SHOP GUILD CONTAINERS
                     GameObject guildGO = Instantiate(guildNamePrefab, shopPanel);
@@ -856,7 +856,7 @@ public class ShipCreator : MonoBehaviour
 
                     //CREATE SHOP ITEMS
 
-                    foreach (ShipComponentBase scb in compounds)
+                    foreach (ShipComponentBase scb in components)
                     {
                     ItemShop item = Instantiate(itemPrefab, container.transform).GetComponent<ItemShop>();
                     item.Init(scb, inventory.GetRealAmountOfComponent(scb.ComponentID));
@@ -916,16 +916,16 @@ public class ShipCreator : MonoBehaviour
 
         foreach (Guild guild in database.databaseGuilds)
         {
-            List<ShipComponentBase> compounds = new List<ShipComponentBase>();
+            List<ShipComponentBase> components = new List<ShipComponentBase>();
 
             foreach (GameObject go in guild.guildComponents)
             {
-                ShipComponentBase person = go.GetComponent<ShipComponentBase>();
-                person.GenerateSearchableMetadata();
-                compounds.Add(person);
+                ShipComponentBase component = go.GetComponent<ShipComponentBase>();
+                component.GenerateSearchableMetadata();
+                components.Add(component);
             }
 
-            dict[guild] = compounds;
+            dict[guild] = components;
         }
 
         return dict;

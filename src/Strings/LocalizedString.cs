@@ -64,13 +64,13 @@ namespace Strings
             return string.Format(GetData(key), values);
         }
 
-        public static Locale GetLocale(int Locale)
+        public static Locale GetLocale(int index)
         {
             // A negative or too-large index falls back to the first locale; index 5 with three
             // locales returns locale 0. With no locales at all, indexing 0 throws.
-            if (Locale >= 0 && LocalizationSettings.AvailableLocales.Locales.Count > Locale)
+            if (index >= 0 && LocalizationSettings.AvailableLocales.Locales.Count > index)
             {
-                return LocalizationSettings.AvailableLocales.Locales[Locale];
+                return LocalizationSettings.AvailableLocales.Locales[index];
             }
             return LocalizationSettings.AvailableLocales.Locales[0];
         }

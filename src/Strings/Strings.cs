@@ -55,12 +55,12 @@ namespace Strings
             return string.Format(GetData(key), values);
         }
 
-        public static Locale GetLocale(int Locale)
+        public static Locale GetLocale(int index)
         {
             // Indices outside the list, including negatives, return the first locale.
-            if (Locale >= 0 && LocalizationSettings.AvailableLocales.Locales.Count > Locale)
+            if (index >= 0 && LocalizationSettings.AvailableLocales.Locales.Count > index)
             {
-                return LocalizationSettings.AvailableLocales.Locales[Locale];
+                return LocalizationSettings.AvailableLocales.Locales[index];
             }
             return LocalizationSettings.AvailableLocales.Locales[0];
         }

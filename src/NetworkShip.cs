@@ -175,14 +175,12 @@ public class NetworkShip : NetworkBehaviour
     public void AskLoadShip(List<ShipComponentObjectSerializable> datas, string name = "")
     {
 
-        FixedString128Bytes shipName = name;
-        OnAskedLoadShip_ServerRpc(datas.ToArray(), shipName);
+        OnAskedLoadShip_ServerRpc(datas.ToArray(), name);
     }
 
     public void ServerSideRefreshShip(ulong[] targets)
     {
-        List<ShipComponentObjectSerializable> concernedDatas = m_ShipDatas;
-        if (concernedDatas != null && concernedDatas.Count != 0)
+        if (m_ShipDatas != null && m_ShipDatas.Count != 0)
         {
             ClientRpcParams param = new ClientRpcParams
             {
@@ -191,7 +189,7 @@ public class NetworkShip : NetworkBehaviour
                     TargetClientIds = targets
                 }
             };
-            OnReceiveLoadShip_ClientRpc(concernedDatas.ToArray(), param);
+            OnReceiveLoadShip_ClientRpc(m_ShipDatas.ToArray(), param);
         }
     }
 
@@ -244,8 +242,7 @@ public class NetworkShip : NetworkBehaviour
     /// </summary>
     public void AskTeleportSpawn()
     {
-        ulong clientID = OwnerClientId;
-        OnAskingTeleportToSpawn_ServerRpc(clientID);
+        OnAskingTeleportToSpawn_ServerRpc(OwnerClientId);
     }
 
     /// <summary>

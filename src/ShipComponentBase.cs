@@ -41,9 +41,7 @@ public struct ShipComponentMetadata
         {
             if (field.FieldType == typeof(bool))
             {
-                string key          = field.Name;
-                bool value          = (bool)field.GetValue(this);
-                dictionary[key]     = value;
+                dictionary[field.Name] = (bool)field.GetValue(this);
             }
         }
 
@@ -279,8 +277,7 @@ public abstract class ShipComponentBase : MonoBehaviour, IShipComponent, ISearch
     public void GenerateSearchableMetadata()
     {
         // Needs ShipComponentData assigned; the name and metadata flags become the search entry.
-        SearchableMetadata metadata = new SearchableMetadata(ShipComponentData.Name, ShipComponentData.Metadata.ToDictionary());
-        ElementSearchableMetadata = metadata;
+        ElementSearchableMetadata = new SearchableMetadata(ShipComponentData.Name, ShipComponentData.Metadata.ToDictionary());
     }
 
     /// <summary>
@@ -375,11 +372,11 @@ public abstract class ShipComponentBase : MonoBehaviour, IShipComponent, ISearch
     {
         // Index 0 disables the outline; any index other than 1 or 2 uses the not-selected color.
         m_Outline.enabled = (index != 0);
-        m_Outline.OutlineColor = (index) switch
+        m_Outline.OutlineColor = index switch
         {
-            (0) => ShipCreator.NotSelectedColor,
-            (1) => ShipCreator.HoverColor,
-            (2) => ShipCreator.SelectedColor,
+            0 => ShipCreator.NotSelectedColor,
+            1 => ShipCreator.HoverColor,
+            2 => ShipCreator.SelectedColor,
             _ => ShipCreator.NotSelectedColor,
         };
     }

@@ -208,21 +208,19 @@ public class ShipCreator : MonoBehaviour
     {
         if (m_SelectedCoordinate == ShipCoordinateType.none) return;
 
-        var shipCoordinateType = (int)m_SelectedCoordinate;
-
-        float value = shipCoordinateType switch
+        float value = m_SelectedCoordinate switch
         {
-            1 => m_SelectedShipComponent.XPosition,
-            2 => m_SelectedShipComponent.YPosition,
-            3 => m_SelectedShipComponent.ZPosition,
-            4 => m_SelectedShipComponent.AlphaRotation,
-            5 => m_SelectedShipComponent.BetaRotation,
+            ShipCoordinateType.x => m_SelectedShipComponent.XPosition,
+            ShipCoordinateType.y => m_SelectedShipComponent.YPosition,
+            ShipCoordinateType.z => m_SelectedShipComponent.ZPosition,
+            ShipCoordinateType.alpha => m_SelectedShipComponent.AlphaRotation,
+            ShipCoordinateType.beta => m_SelectedShipComponent.BetaRotation,
             _ => 0.0f,
         };
 
-        if (1 <= shipCoordinateType && shipCoordinateType <= 3)
+        if (ShipCoordinateType.x <= m_SelectedCoordinate && m_SelectedCoordinate <= ShipCoordinateType.z)
             copyBufferPosition = value;
-        else if (4 <= shipCoordinateType && shipCoordinateType <= 5)
+        else if (ShipCoordinateType.alpha <= m_SelectedCoordinate && m_SelectedCoordinate <= ShipCoordinateType.beta)
             copyBufferRotation = value;
 
     }
@@ -437,16 +435,15 @@ public class ShipCreator : MonoBehaviour
 
     private void SetSliderMinMaxValues()
     {
-        var shipCoordinateType = (int)m_SelectedCoordinate;
         sliderTransformationValue.wholeNumbers = true;
         
         ignoresUpdateMinmaxSlider = true;
-        if (1 <= shipCoordinateType && shipCoordinateType <= 3)
+        if (ShipCoordinateType.x <= m_SelectedCoordinate && m_SelectedCoordinate <= ShipCoordinateType.z)
         {
             sliderTransformationValue.minValue = -MaxSizeSquare / (2 * timeToAddPosition);
             sliderTransformationValue.maxValue = MaxSizeSquare / (2 * timeToAddPosition);
         }
-        else if (4 <= shipCoordinateType)
+        else if (ShipCoordinateType.alpha <= m_SelectedCoordinate)
         {
             sliderTransformationValue.minValue = 0;
             sliderTransformationValue.maxValue = 355/timeToAddRotation;
@@ -456,19 +453,17 @@ public class ShipCreator : MonoBehaviour
 
     private void UpdateValuesVisual()
     {
-        var shipCoordinateType = (int)m_SelectedCoordinate;
-
-        float value = shipCoordinateType switch
+        float value = m_SelectedCoordinate switch
         {
-            1 => m_SelectedShipComponent.XPosition,
-            2 => m_SelectedShipComponent.YPosition,
-            3 => m_SelectedShipComponent.ZPosition,
-            4 => m_SelectedShipComponent.AlphaRotation,
-            5 => m_SelectedShipComponent.BetaRotation,
+            ShipCoordinateType.x => m_SelectedShipComponent.XPosition,
+            ShipCoordinateType.y => m_SelectedShipComponent.YPosition,
+            ShipCoordinateType.z => m_SelectedShipComponent.ZPosition,
+            ShipCoordinateType.alpha => m_SelectedShipComponent.AlphaRotation,
+            ShipCoordinateType.beta => m_SelectedShipComponent.BetaRotation,
             _ => 0.0f,
         };
 
-        float converted = value / ((4 <= shipCoordinateType)?timeToAddRotation:timeToAddPosition);
+        float converted = value / ((ShipCoordinateType.alpha <= m_SelectedCoordinate)?timeToAddRotation:timeToAddPosition);
 
         sliderTransformationValue.SetValueWithoutNotify(converted);
 

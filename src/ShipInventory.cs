@@ -20,9 +20,7 @@ public class ShipInventory : MonoBehaviour
 
         foreach (var component in ShipLoader.Instance.AllComponents())
         {
-            int rnd = component.ComponentID;
-
-            m_Inventory[rnd] = Random.Range(min, max);
+            m_Inventory[component.ComponentID] = Random.Range(min, max);
         }
     }
 

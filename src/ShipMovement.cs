@@ -7,7 +7,7 @@ public class ShipMovement : MonoBehaviour
 {
     List<ShipComponentBase> ShipComponentList { get { return m_NetworkShip.ShipComponentList; } }
 
-    int AmountOfComponents { get { return (ShipComponentList).Count; } }
+    int AmountOfComponents { get { return ShipComponentList.Count; } }
     List<Vector3> RelativePositions = new List<Vector3>();
 
     Rigidbody m_Rigidbody;

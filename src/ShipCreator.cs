@@ -120,7 +120,7 @@ public class ShipCreator : MonoBehaviour
 
     #endregion
 
-    private bool hoverShipComponent = false;
+    private bool isHoveringShipComponent = false;
     private RaycastHit[] hits;
     private bool isWaitingForAssignedKey = false;
     private static ShipCreator instance;
@@ -147,7 +147,7 @@ public class ShipCreator : MonoBehaviour
         m_HoverShipComponent = null;
         m_SelectedInfoShipComponent = null;
 
-        hoverShipComponent = false;
+        isHoveringShipComponent = false;
 
         m_SelectedCoordinate = ShipCoordinateType.none;
         
@@ -339,7 +339,7 @@ public class ShipCreator : MonoBehaviour
             m_HoverShipComponent.SetSelection(false);
             m_HoverShipComponent = null;
         }
-        hoverShipComponent = false;
+        isHoveringShipComponent = false;
 
         if (m_SelectedShipComponent != null)
         {
@@ -366,7 +366,7 @@ public class ShipCreator : MonoBehaviour
 
     private void DetectOnInput()
     {
-        if (!isWaitingForAssignedKey && hoverShipComponent && Input.GetMouseButtonDown(0))
+        if (!isWaitingForAssignedKey && isHoveringShipComponent && Input.GetMouseButtonDown(0))
         {
             SelectShipComponent(m_HoverShipComponent);
             SelectedInfoShipComponent = m_SelectedShipComponent.ShipComponentData;
@@ -396,7 +396,7 @@ public class ShipCreator : MonoBehaviour
                     foundShipComponent.SetHover(true);
                     m_HoverShipComponent = foundShipComponent;
 
-                    hoverShipComponent = true;
+                    isHoveringShipComponent = true;
 
                     foundComponent = true;
                     break;
@@ -408,7 +408,7 @@ public class ShipCreator : MonoBehaviour
                 m_HoverShipComponent.SetHover(false);
                 m_HoverShipComponent = null;
 
-                hoverShipComponent = false;
+                isHoveringShipComponent = false;
             }
         }
     }
